@@ -7,6 +7,8 @@ using System.Threading;
 
 
 using System.Runtime.InteropServices;
+using System.Runtime.Remoting.Channels;
+using System.Runtime.Remoting.Channels.Tcp;
 
 using RALNOZA.QTMInterface;
 
@@ -70,6 +72,14 @@ namespace RALNOZA.QSPRAutomation.Internal
         string instanceIdentifier;
         string initialTestTreeName;
         bool enableQspr2Compatibility;
+
+        //
+        // Registers once per process the TCP channel on which qspr calls the wrapped delegates back
+        //
+        static QSPRInstance()
+        {
+            ChannelServices.RegisterChannel(new TcpChannel(0), false);
+        }
 
      
         void InitializeQSPR()
