@@ -874,16 +874,13 @@ namespace RALNOZA.QSPRAutomation.Internal
             {
                 message += "Pass";
             }
-            
-            // These two branches test Pass, the same value as above, so Pass appends
-            // "PassLockedLinkedToAnotherDocument" and the Locked and LinkedToAnotherDocument
-            // values append nothing.
-            if (skipSequenceEnum == SkipRunSequence.Pass)
+
+            if (skipSequenceEnum == SkipRunSequence.Locked)
             {
                 message += "Locked";
             }
 
-            if (skipSequenceEnum == SkipRunSequence.Pass)
+            if (skipSequenceEnum == SkipRunSequence.LinkedToAnotherDocument)
             {
                 message += "LinkedToAnotherDocument";
             }
@@ -1181,7 +1178,7 @@ namespace RALNOZA.QSPRAutomation.Internal
             }
             // Only the remote call's completion is checked; SetConfigInfo has no success flag to
             // read.
-            this.AppendToLocalLog("SetGlobalVariable(" + clearPrevious.ToString() + ", " + variableName + "," + value + ") okay");
+            this.AppendToLocalLog("SetConfigInfo(" + clearPrevious.ToString() + ", " + variableName + ", " + value + ", " + includeInTestResults.ToString() + ") okay");
             return true;
         }
 
@@ -1906,10 +1903,12 @@ namespace RALNOZA.QSPRAutomation.Internal
         {
             object data = this.SendSpecialMessageToQSPRAndReceiveData("Is Node Folder", testIndex);
             int returnMessage = -1;
-            // If the reply does not parse as an integer, TryParse sets the result to 0, not -1, so
-            // 0 stands for both "not a folder" and "no valid answer". A null reply throws on
-            // ToString.
-            int.TryParse(data.ToString(), out returnMessage);
+            // A reply that does not parse as an integer keeps -1, for no valid answer. A null reply
+            // throws on ToString.
+            if (!int.TryParse(data.ToString(), out returnMessage))
+            {
+                returnMessage = -1;
+            }
             return returnMessage;
         }
 
