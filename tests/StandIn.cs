@@ -28,6 +28,14 @@ namespace RALNOZA.QSPRAutomation.Tests
         }
 
         //
+        // Returns the command line of a running process, its arguments joined by spaces
+        //
+        public static string CommandLine(int processId)
+        {
+            return File.ReadAllText("/proc/" + processId + "/cmdline").Replace('\0', ' ').Trim();
+        }
+
+        //
         // Returns an instance for the stand-in on a free port whose local log goes to log
         //
         public static QSPRInstance Create(List<string> log)
