@@ -39,10 +39,12 @@ namespace QSPRStandIn
                 }
             }
 
+            string port = null;
             try
             {
+                port = qspr.GetGlobalVariable("AUTOMATION_SERVER_PORT_NUMBER");
                 Hashtable properties = new Hashtable();
-                properties["port"] = int.Parse(qspr.GetGlobalVariable("AUTOMATION_SERVER_PORT_NUMBER"));
+                properties["port"] = int.Parse(port);
                 BinaryServerFormatterSinkProvider serverProvider = new BinaryServerFormatterSinkProvider();
                 serverProvider.TypeFilterLevel = TypeFilterLevel.Full;
                 ChannelServices.RegisterChannel(new TcpChannel(properties, new BinaryClientFormatterSinkProvider(), serverProvider), false);
@@ -53,7 +55,7 @@ namespace QSPRStandIn
                 Console.WriteLine("qspr stand-in: cannot publish the automation object: " + exception.Message);
                 return 1;
             }
-            Console.WriteLine("qspr stand-in: listening on port " + qspr.GetGlobalVariable("AUTOMATION_SERVER_PORT_NUMBER"));
+            Console.WriteLine("qspr stand-in: listening on port " + port);
             Thread.Sleep(Timeout.Infinite);
             return 0;
         }
@@ -224,10 +226,6 @@ namespace QSPRStandIn
             this.Record("GetGlobalVariable", variableName);
             lock (this.values)
             {
-                if (!this.globalVariables.ContainsKey(variableName))
-                {
-                    throw new KeyNotFoundException("No global variable " + variableName);
-                }
                 return this.globalVariables[variableName];
             }
         }
