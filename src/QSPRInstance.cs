@@ -1265,11 +1265,11 @@ namespace RALNOZA.QSPRAutomation.Internal
                 // before Start, so the Exited handler is attached before the process can end.
                 this.qsprProcess.EnableRaisingEvents = false;
                 this.qsprProcess.StartInfo.FileName = this.qsprExecutablePath;
-                // The arguments are the initial tree name, the server port passed as a global
-                // variable, auto mode and then the extra parameters. Example: tree "a.xtt" on port
-                // 9000 gives "a.xtt /gv:AUTOMATION_SERVER_PORT_NUMBER=9000 /mode:auto  " followed
-                // by the extras. The port here must match the one ConnectToServer dials.
-                this.qsprProcess.StartInfo.Arguments = this.initialTestTreeName +
+                // The arguments are the initial tree name in quotes, the server port passed as a
+                // global variable, auto mode and then the extra parameters. Example: tree "a.xtt" on
+                // port 9000 gives "\"a.xtt\" /gv:AUTOMATION_SERVER_PORT_NUMBER=9000 /mode:auto  "
+                // followed by the extras. The port here must match the one ConnectToServer dials.
+                this.qsprProcess.StartInfo.Arguments = (String.IsNullOrEmpty(this.initialTestTreeName) ? "" : "\"" + this.initialTestTreeName + "\"") +
                                                        " /gv:AUTOMATION_SERVER_PORT_NUMBER=" + this.portNumber.ToString() + 
                                                        " /mode:auto  "+this.qsprAdditionalCommandLineParameters;
                 this.qsprProcess.EnableRaisingEvents = true;
@@ -1359,11 +1359,13 @@ namespace RALNOZA.QSPRAutomation.Internal
         void qsprProcess_Exited(object sender, EventArgs e)
         {
             // Runs on a thread pool thread raised by Process when the process ends. ExitCode is
-            // read from the same Process object that raised the event.
-            this.AppendToLocalLog("QSPR exited with error code "+this.qsprProcess.ExitCode.ToString());
+            // read from the same Process object that raised the event, which a restart may
+            // already have replaced in qsprProcess.
+            Process exitedProcess = (Process)sender;
+            this.AppendToLocalLog("QSPR exited with error code "+exitedProcess.ExitCode.ToString());
             if (null != this.qsprExitedDelegate)
             {
-               this.qsprExitedDelegate(this.instanceIdentifier, this.qsprProcess.ExitCode);
+               this.qsprExitedDelegate(this.instanceIdentifier, exitedProcess.ExitCode);
             }
         }
 

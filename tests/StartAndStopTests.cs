@@ -125,5 +125,42 @@ namespace RALNOZA.QSPRAutomation.Tests
                 Assert.False(qspr.IsQsprInstanceAlive);
             }
         }
+
+        [Fact]
+        public void ARestartBeforeTheKilledProcessIsReportedReportsTheKilledProcessExitCode()
+        {
+            QSPRInstance qspr = StandIn.Create(new List<string>());
+            string loggedCode = null;
+            int reportedCode = 0;
+            ManualResetEvent exitLogged = new ManualResetEvent(false);
+            ManualResetEvent restarted = new ManualResetEvent(false);
+            ManualResetEvent exited = new ManualResetEvent(false);
+            qspr.appendToLocalLogDelegate = delegate (string instance, string message)
+            {
+                if (message.StartsWith("QSPR exited with error code ") && loggedCode == null)
+                {
+                    loggedCode = message.Substring("QSPR exited with error code ".Length);
+                    exitLogged.Set();
+                    restarted.WaitOne(10000);
+                }
+            };
+            qspr.qsprExitedDelegate = delegate (string instance, int code) { reportedCode = code; exited.Set(); };
+            try
+            {
+                Assert.True(qspr.StartQSPR(false));
+                Assert.True(qspr.KillQSPR());
+                Assert.True(exitLogged.WaitOne(10000));
+                Assert.True(qspr.StartQSPR(false));
+                restarted.Set();
+                Assert.True(exited.WaitOne(10000));
+                Assert.Equal(loggedCode, reportedCode.ToString());
+                Assert.True(qspr.IsQsprInstanceAlive);
+            }
+            finally
+            {
+                restarted.Set();
+                qspr.KillQSPR();
+            }
+        }
     }
 }
