@@ -494,19 +494,19 @@ namespace RALNOZA.QSPRAutomation.Internal
                     else
                     {
                         this.AppendToLocalLog("Verifying Process and Port match");
-                        bool tmp = true;
-                        if(VerifyProcessPort(portNumber, out tmp))
+                        bool processMatched = true;
+                        if(VerifyProcessPort(portNumber, out processMatched))
                         {
                             this.AppendToLocalLog("VerifyConnection(): okay");
                             return true;
                         }
                        else
                         {
-                            // A false tmp means the server answered but belongs to another
+                            // A false processMatched means the server answered but belongs to another
                             // process. Retrying cannot help, so portMisMatch is raised and the
                             // loop exits at once; StartQSPR and ConnectToServer(int, int) read and
                             // reset that flag.
-                            if (!tmp)
+                            if (!processMatched)
                             {
                                 portMisMatch = true;
                                 this.AppendToLocalLog("VerifyConnection(): failed, server process id doesn't match ");
@@ -1823,10 +1823,10 @@ namespace RALNOZA.QSPRAutomation.Internal
         internal string GetVersion()
         {
             object data = this.SendSpecialMessageToQSPRAndReceiveData("Get Version", "");
-            string v = data as string;
+            string version = data as string;
             // Returns "" instead of null when no string came back, including after a failed call.
-            if (v != null)
-                return v;
+            if (version != null)
+                return version;
             return "";
         }
 
