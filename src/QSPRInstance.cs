@@ -1565,9 +1565,7 @@ namespace RALNOZA.QSPRAutomation.Internal
         //
         public string GetNodeNotes(string nodeName)
         {
-            string message = nodeName;
-
-            object data = this.SendSpecialMessageToQSPRAndReceiveData("Get Node Notes", message);
+            object data = this.SendSpecialMessageToQSPRAndReceiveData("Get Node Notes", nodeName);
 
             // null is returned both when the call fails and when the reply is not a string.
             string notes = data as string;
@@ -1583,9 +1581,7 @@ namespace RALNOZA.QSPRAutomation.Internal
         //
         public string GetNodeDescription(string nodeName)
         {
-            string message = nodeName;
-
-            object data = this.SendSpecialMessageToQSPRAndReceiveData("Get Node Description", message);
+            object data = this.SendSpecialMessageToQSPRAndReceiveData("Get Node Description", nodeName);
 
             string description = data as string;
 
